@@ -438,8 +438,8 @@ public class GameMaster : MonoBehaviour {
 
 	public void InitGame() {
 
-		//go straight to stage select for debugging
-		titleScreenCurrentScreen = 7;
+		// a fresh launch opens the title screen
+		titleScreenCurrentScreen = 0;
 	
 		//check for proper internet access
 		CheckInternet();
@@ -1221,7 +1221,7 @@ public class GameMaster : MonoBehaviour {
 						if (mapButtonLockCount[mapPathHard[whichSuite]] == 0) {
 							mapButtonNewState[mapPathHard[whichSuite]] = MAP_BUTTON_STATE_UNLOCKED_RED;
 						}
-						mapPathEasy[whichSuite] = whichSuite;
+						mapPathHard[whichSuite] = whichSuite;
 						mapButtonPathRightState[whichSuite] = 1;
 					}
 				}

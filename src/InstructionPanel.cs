@@ -56,6 +56,7 @@ public class InstructionPanel : MonoBehaviour {
         else {
             leftButton.SetActive(false);
         }
+        rightButton.SetActive(currentPanel < startFrame.Length - 1);
     }
 
     // Update is called once per frame

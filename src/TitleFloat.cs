@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Holds the starting height and hover angle for a floating title; it has no Update.
+/// Hovers a floating title up and down about its starting height.
 /// </summary>
 public class TitleFloat : MonoBehaviour {
 	
@@ -14,5 +14,11 @@ public class TitleFloat : MonoBehaviour {
 	void Start () {
 		absolutePositionY = transform.position.y;
 		hoverAngle = 0;
+	}
+
+	void Update () {
+		hoverAngle += Time.deltaTime * hoverSpeed;
+		float offsetY = absolutePositionY + Mathf.Sin(hoverAngle) * hoverHeight;
+		transform.position = new Vector3(transform.position.x, offsetY, transform.position.z);
 	}
 }

@@ -236,7 +236,7 @@ namespace UnityEngine {
 			for (Type t = from.GetType(); t != typeof(Object); t = t.BaseType) {
 				bool engine = t.Assembly == typeof(Object).Assembly;
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-					if (f.IsInitOnly || f.IsDefined(typeof(NoCopyAttribute)) || f.IsNotSerialized) continue;
+					if (f.IsInitOnly || f.IsDefined(typeof(NoCopyAttribute))) continue;
 					if (!engine && !f.IsPublic) continue;
 					object v = f.GetValue(from);
 					if (v is Array) v = ((Array)v).Clone();

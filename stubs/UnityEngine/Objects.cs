@@ -61,6 +61,7 @@ namespace UnityEngine {
 		}
 
 		public Transform transform { get { return transformValue; } }
+		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return activeSelfValue; } }
 		public bool activeInHierarchy {
 			get { return activeSelfValue && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
