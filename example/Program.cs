@@ -90,13 +90,12 @@ static class Program {
 			if (shown != null) Console.WriteLine("[message] " + shown.Replace("\n", " / "));
 		}
 		if (scene == Scenes.TITLE) {
-			TitleMaster title = Play.Title;
-			if (title.currentScreen != screen) {
-				screen = title.currentScreen;
+			if (game.titleScreenCurrentScreen != screen) {
+				screen = game.titleScreenCurrentScreen;
 				Console.WriteLine("[title] screen " + screen);
 			}
 		}
-		else if (game.levelEndTimer > levelEnd + 1f) {
+		else if (game.levelEndTimer > levelEnd + 1f && game.currentLevel > 0) {
 			Console.WriteLine("[level end] " + string.Join(" | ", Play.VisibleTexts().Select(t => t.Substring(t.IndexOf(": ") + 2))));
 		}
 		levelEnd = game.levelEndTimer;
