@@ -31,8 +31,10 @@ namespace UnityEngine {
 		internal static int exceptions;
 
 		internal static void Reset() {
-			foreach (GameObject go in live) go.destroyed = true;
-			foreach (GameObject go in prefabs.Values) go.destroyed = true;
+			foreach (GameObject go in live.Concat(prefabs.Values)) {
+				go.destroyed = true;
+				foreach (Component c in go.components) c.destroyed = true;
+			}
 			live.Clear(); prefabs.Clear(); scenes.Clear(); toDestroy.Clear(); coroutines.Clear(); touching.Clear();
 			deferredAwake = null; mouseTarget = null; buildingPrefab = false;
 			loadedLevel = -1; loadedLevelName = null; pendingLoad = -1;
