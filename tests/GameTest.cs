@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using ScoreServer;
 using UnityEngine;
 using Xunit;
@@ -23,6 +24,8 @@ public abstract class GameTest : IDisposable {
 		Environment.SetEnvironmentVariable("UNITY_WWW_SERVER", server.Url);
 		Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", null);
 		Host.Reset();
+		// A test that ends mid-level leaves the level's orbs subscribed to this static event
+		typeof(LevelMaster).GetField("onSwitchColors", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		Host.quiet = true;
 		Play.AfterFrame = null;
 		Scenes.Register();
