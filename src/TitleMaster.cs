@@ -74,20 +74,20 @@ public class TitleMaster : MonoBehaviour {
 	}
 
 	public void ShowStars() {
-		if (stars == null) {
-			stars = GameObject.Find("Stars");
-		}
-		if (stars) {
-			stars.SetActive(true);
-		}
+		SetStarsActive(true);
 	}
 
 	public void HideStars() {
+		SetStarsActive(false);
+	}
+
+	// The star field is found while still active, then kept, since Find skips inactive objects
+	void SetStarsActive(bool active) {
 		if (stars == null) {
 			stars = GameObject.Find("Stars");
 		}
 		if (stars) {
-			stars.SetActive(false);
+			stars.SetActive(active);
 		}
 	}
 

@@ -54,7 +54,6 @@ namespace UnityEngine {
 		public void SetTexture(string property, Texture t) { properties[property] = t; }
 		public Texture GetTexture(string property) { object v; return properties.TryGetValue(property, out v) ? (Texture)v : null; }
 		public void SetTextureScale(string property, Vector2 s) { properties[property + "#scale"] = s; }
-		public Vector2 GetTextureScale(string property) { object v; return properties.TryGetValue(property + "#scale", out v) ? (Vector2)v : new Vector2(1, 1); }
 		public void SetTextureOffset(string property, Vector2 o) { properties[property + "#offset"] = o; }
 		public Vector2 GetTextureOffset(string property) { object v; return properties.TryGetValue(property + "#offset", out v) ? (Vector2)v : new Vector2(0, 0); }
 	}

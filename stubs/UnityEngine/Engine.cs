@@ -92,7 +92,7 @@ namespace UnityEngine {
 			MethodInfo m = FindMethod(b.GetType(), message, 1);
 			if (m == null) return;
 			try {
-				object result = m.Invoke(b, m.GetParameters().Length == 0 ? null : new[] { argument });
+				m.Invoke(b, m.GetParameters().Length == 0 ? null : new[] { argument });
 			}
 			catch (TargetInvocationException e) {
 				Caught(e.InnerException);
@@ -210,7 +210,6 @@ namespace UnityEngine {
 		static GameObject CloneTree(GameObject source, Transform parent, Dictionary<Object, Object> map) {
 			GameObject go = new GameObject(source.name);
 			go.layer = source.layer;
-			go.tag = source.tag;
 			go.activeSelfValue = source.activeSelf;
 			map[source] = go;
 			map[source.transform] = go.transform;
@@ -301,7 +300,7 @@ namespace UnityEngine {
 
 		internal static void StopCoroutines(MonoBehaviour owner, string methodName) {
 			foreach (Coroutine c in coroutines)
-				if (c.owner == owner && (methodName == null || c.methodName == methodName)) c.done = true;
+				if (c.owner == owner && c.methodName == methodName) c.done = true;
 		}
 
 		static void Advance(Coroutine c) {
@@ -391,12 +390,11 @@ namespace UnityEngine {
 		public static HashSet<string> keys = new HashSet<string>();
 		public static List<Touch> touches = new List<Touch>();
 		public static bool quiet;
-		static readonly List<string> logged = new List<string>();
 
 		/// <summary>Forgets every object, scene, prefab, input and the in-memory preferences.</summary>
 		public static void Reset() {
 			Engine.Reset();
-			mousePosition = Vector3.zero; mouseButton = false; keys.Clear(); touches.Clear(); logged.Clear();
+			mousePosition = Vector3.zero; mouseButton = false; keys.Clear(); touches.Clear();
 			Screen.width = 720; Screen.height = 1280; Screen.dpi = 320;
 			SystemInfo.deviceType = DeviceType.Desktop;
 		}
@@ -419,32 +417,16 @@ namespace UnityEngine {
 
 		/// <summary>Loads scene 0 now.</summary>
 		public static void Start() { Engine.LoadNow(0); }
-		public static void LoadScene(int index) { Engine.LoadNow(index); }
 
 		public static void Step() { Engine.Step(); }
-		public static void Run(float seconds) {
-			float end = Engine.gameTime + seconds - 1e-4f;
-			while (Engine.gameTime < end) Engine.Step();
-		}
-		/// <summary>Steps frames until the condition holds or the game time runs out; tells which.</summary>
-		public static bool RunUntil(Func<bool> condition, float maxSeconds) {
-			float end = Engine.gameTime + maxSeconds;
-			while (!condition()) {
-				if (Engine.gameTime >= end) return false;
-				Engine.Step();
-			}
-			return true;
-		}
 
 		/// <summary>Sends OnApplicationPause as the device does when the app goes to the background.</summary>
 		public static void ApplicationPause(bool paused) { Engine.Broadcast("OnApplicationPause", paused); }
 
 		public static IEnumerable<GameObject> Objects() { return Engine.live.Where(g => !g.pendingDestroy).ToList(); }
 		public static int Exceptions { get { return Engine.exceptions; } }
-		public static IList<string> Logged { get { return logged; } }
 
 		public static void Log(string message) {
-			logged.Add(message);
 			if (!quiet) Console.WriteLine("[log] " + message);
 		}
 	}

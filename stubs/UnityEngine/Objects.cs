@@ -48,7 +48,6 @@ namespace UnityEngine {
 		internal bool kept;
 		internal bool isPrefab;
 		public int layer;
-		public string tag = "Untagged";
 		Transform transformValue;
 
 		public GameObject() : this("New Game Object") { }
@@ -101,8 +100,6 @@ namespace UnityEngine {
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 		public GUIText guiText { get { return GetComponent<GUIText>(); } }
 		public GUITexture guiTexture { get { return GetComponent<GUITexture>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
-		public Collider collider { get { return GetComponent<Collider>(); } }
 	}
 
 	public class Component : Object {
@@ -116,8 +113,6 @@ namespace UnityEngine {
 		public AudioSource audio { get { return owner.audio; } }
 		public GUIText guiText { get { return owner.guiText; } }
 		public GUITexture guiTexture { get { return owner.guiTexture; } }
-		public Camera camera { get { return owner.camera; } }
-		public Collider collider { get { return owner.collider; } }
 	}
 
 	public class Behaviour : Component {
@@ -134,11 +129,10 @@ namespace UnityEngine {
 			return Engine.StartCoroutine(this, (IEnumerator)m.Invoke(this, null), methodName);
 		}
 		public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, methodName); }
-		public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
 		public static void print(object message) { Debug.Log(message); }
 	}
 
-	public class Transform : Component, IEnumerable {
+	public class Transform : Component {
 		Vector3 localPositionValue;
 		Quaternion localRotationValue = Quaternion.identity;
 		Vector3 localScaleValue = Vector3.one;
@@ -177,9 +171,6 @@ namespace UnityEngine {
 		static float Divide(float a, float b) { return b == 0 ? a : a / b; }
 
 		public Transform root { get { return parentValue == null ? this : parentValue.root; } }
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int i) { return children[i]; }
-		public IEnumerator GetEnumerator() { return new List<Transform>(children).GetEnumerator(); }
 
 		public Transform Find(string childName) {
 			foreach (Transform t in children) if (t.name == childName && !t.destroyed) return t;
