@@ -63,6 +63,11 @@ public abstract class GameTest : IDisposable {
 		return GameObject.Find(name).GetComponent<T>();
 	}
 
+	/// <summary>The ring that a map or option button shows around itself.</summary>
+	protected static SpriteRenderer Ring(string button) {
+		return GameObject.Find(button).transform.Find("ButtonRing").GetComponent<SpriteRenderer>();
+	}
+
 	protected static string Message {
 		get { GUIText text = Game.messageText.guiText; return text.enabled ? text.text : null; }
 	}

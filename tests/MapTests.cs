@@ -14,8 +14,6 @@ public class MapTests : GameTest {
 
 	static int[] Map(int count) { return Game.mapButtonState.Take(count).ToArray(); }
 
-	static SpriteRenderer Ring(string button) { return GameObject.Find(button).transform.Find("ButtonRing").GetComponent<SpriteRenderer>(); }
-
 	static GUIText G(string name) { return Find<GUIText>(name); }
 
 	static string Line(int i) {

@@ -5,10 +5,6 @@ using UnityEngine;
 using Xunit;
 
 public class TitleTests : GameTest {
-	static Color Ring(string button) {
-		return GameObject.Find(button).transform.Find("ButtonRing").GetComponent<SpriteRenderer>().color;
-	}
-
 	static List<TitleScreenStar> Stars() {
 		return Host.Objects().Select(g => g.GetComponent<TitleScreenStar>()).Where(s => s != null).ToList();
 	}
@@ -134,11 +130,11 @@ public class TitleTests : GameTest {
 			("PlaySoundsButton", "Play Sounds", () => Game.playSounds),
 			("ShowSplitsButton", "Show Split Times", () => Game.showSplitTimes),
 			("ShowDeltasButton", "Show Split Deltas", () => Game.showSplitDeltas) }) {
-			Assert.Equal(red, Ring(button));
+			Assert.Equal(red, Ring(button).color);
 			Play.Click(button);
 			Assert.True(on());
 			Assert.Equal(1, PlayerPrefs.GetInt(key));
-			Assert.Equal(green, Ring(button));
+			Assert.Equal(green, Ring(button).color);
 		}
 		string[] touch = { "TouchSettings1xButton", "TouchSettings2xButton", "TouchSettings3xButton" };
 		float[] speeds = { 1, 1.5f, 2 };
@@ -146,7 +142,7 @@ public class TitleTests : GameTest {
 			Play.Click(touch[i]);
 			Assert.Equal(speeds[i], Game.touchSensitivity);
 			Assert.Equal(speeds[i], PlayerPrefs.GetFloat("Drag Speed"));
-			Assert.All(Enumerable.Range(0, 3), j => Assert.Equal(j == i ? green : red, Ring(touch[j])));
+			Assert.All(Enumerable.Range(0, 3), j => Assert.Equal(j == i ? green : red, Ring(touch[j]).color));
 		}
 		foreach (int palette in new[] { 1, 2, 0 }) {
 			Play.Click("PaletteButton");
