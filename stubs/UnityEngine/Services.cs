@@ -180,7 +180,7 @@ namespace UnityEngine {
 		public static void Save() {
 			string file = Environment.GetEnvironmentVariable("UNITY_PLAYERPREFS");
 			if (string.IsNullOrEmpty(file)) return;
-			File.WriteAllLines(file, values.Select(p => (p.Value is int ? "i" : p.Value is float ? "f" : "s") + "\t" + p.Key + "\t" + Convert.ToString(p.Value, CultureInfo.InvariantCulture)));
+			File.WriteAllLines(file, Values.Select(p => (p.Value is int ? "i" : p.Value is float ? "f" : "s") + "\t" + p.Key + "\t" + Convert.ToString(p.Value, CultureInfo.InvariantCulture)));
 		}
 
 		/// <summary>Forgets what is in memory; the next use reads the file again.</summary>
