@@ -109,7 +109,7 @@ public static class Play {
 		return done;
 	}
 
-	/// <summary>The texts on screen now: GUI texts and visible text meshes, by object name.</summary>
+	/// <summary>The texts on screen now: the enabled GUI texts, by object name.</summary>
 	public static List<string> VisibleTexts() {
 		List<string> texts = new List<string>();
 		foreach (GameObject g in Host.Objects()) {
