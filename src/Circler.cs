@@ -45,12 +45,11 @@ public class Circler : BaseEnemy
 		if (preserveLocation && target)
 		{
 			// When preserving location, the radius and angle come from where the circler was
-			// placed relative to its target.
-			radius = Vector3.Distance(target.transform.position, transform.position);
-			
-			float leftsideDistance = transform.position.x - target.transform.position.x;
+			// placed relative to its target, undoing the ellipse's x stretch.
+			float leftsideDistance = (transform.position.x - target.transform.position.x) / ellipseRatio;
 			float upsideDistance = transform.position.y - target.transform.position.y;
-			currentAngle = Mathf.PI / 2.0f - Mathf.Atan2(upsideDistance, leftsideDistance);
+			radius = Mathf.Sqrt(leftsideDistance * leftsideDistance + upsideDistance * upsideDistance);
+			currentAngle = Mathf.Atan2(upsideDistance, leftsideDistance);
 		}
 		if (target)
 		{

@@ -80,9 +80,9 @@ public class SpawnColumns : MonoBehaviour {
 					float xDiff = transform.position.x - createdCircler.transform.position.x;
 					float yDiff = transform.position.y - createdCircler.transform.position.y;
 					
-					// Angle measured from the y axis toward the spawner, plus angleOffset; this
-					// must match Circler's convention to keep the start position.
-					createdCircler.currentAngle = Mathf.PI/2 - Mathf.Atan2(yDiff, xDiff);
+					// The unit's bearing from the spawner, plus angleOffset; this must match
+					// Circler's convention to keep the start position.
+					createdCircler.currentAngle = Mathf.Atan2(-yDiff, -xDiff);
 					
 					createdCircler.currentAngle += angleOffset;
 					

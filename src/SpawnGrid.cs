@@ -76,7 +76,7 @@ public class SpawnGrid : MonoBehaviour {
 					float xDiff = transform.position.x - createdCircler.transform.position.x;
 					float yDiff = transform.position.y - createdCircler.transform.position.y;
 					
-					createdCircler.currentAngle = Mathf.PI/2 - Mathf.Atan2(yDiff, xDiff);
+					createdCircler.currentAngle = Mathf.Atan2(-yDiff, -xDiff);
 					
 					createdCircler.currentAngle += angleOffset;
 					

@@ -54,9 +54,9 @@ public class SpawnTriangle : MonoBehaviour {
 				circler.radiusLarge = circler.radius;
 				float tempdbgx = transform.position.x - circler.transform.position.x;
 				float tempdbgy = transform.position.y - circler.transform.position.y;
-				// Converts the direction to the center into the angle measure Circler uses, so the
-				// unit starts where it was placed.
-				circler.currentAngle =Mathf.PI/2f - Mathf.Atan2(tempdbgy,tempdbgx);
+				// Turns the direction to the center into the unit's bearing, the angle measure
+				// Circler uses, so the unit starts where it was placed.
+				circler.currentAngle =Mathf.Atan2(-tempdbgy,-tempdbgx);
 				circler.currentAngle += angleOffset;
 				circler.absolutePositionX = this.transform.position.x;
 				circler.absolutePositionY = this.transform.position.y;

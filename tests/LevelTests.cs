@@ -41,6 +41,12 @@ public class LevelTests : GameTest {
 		return Host.Objects().Select(g => g.guiText).FirstOrDefault(t => t != null && t.enabled && t.text != null && t.text.StartsWith(start));
 	}
 
+	/// <summary>A spawned unit starts at its place's bearing from the spawner, which stands at the origin.</summary>
+	static void KeepsBearing(string unit, float x, float y) {
+		Vector3 at = GameObject.Find(unit).transform.position;
+		Assert.Equal(Mathf.Atan2(y, x), Mathf.Atan2(at.y, at.x), 0.05);
+	}
+
 	static void Shows(string start, Color color) {
 		GUIText text = Shown(start);
 		Assert.NotNull(text);
@@ -124,6 +130,7 @@ public class LevelTests : GameTest {
 		noSpawners();
 		Assert.Equal(9, Count("Grid"));
 		Assert.NotNull(GameObject.Find("Grid-2-2"));
+		KeepsBearing("Grid-0-0", 2.5f, 2.5f);
 		Assert.Equal(8, Count("Ring"));
 		Circler ring = Find<Circler>("Ring-000");
 		Assert.Equal(2 * Mathf.PI / 8, Find<Circler>("Ring-001").currentAngle - ring.currentAngle, 3);
@@ -151,6 +158,7 @@ public class LevelTests : GameTest {
 		noSpawners();
 		Assert.Equal(6, Count("Triangle"));
 		Assert.NotNull(GameObject.Find("Triangle-2-1"));
+		KeepsBearing("Triangle-0-1", 1.05f, 1.82f);
 		Assert.Equal(5, Count("Blade"));
 		Circler pulse = Find<Circler>("Pulse-000");
 		Play.Run(1);
@@ -164,10 +172,18 @@ public class LevelTests : GameTest {
 		noSpawners();
 		Assert.Equal(6, Count("Columns"));
 		Assert.NotNull(GameObject.Find("Columns-1-2"));
+		KeepsBearing("Columns-1-2", -1.1f, -2.2f);
 		BaseEnemy centre = Find<BaseEnemy>("Centre");
 		Assert.Equal(8, centre.followers.Length);
 		Assert.All(centre.followers, f => Assert.Same(centre.gameObject, f.target));
 		Assert.Equal(22, Level.particleCount);
+		// A circler that keeps its place about its target, on the default 3:1 ellipse
+		Circler placed = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load("Circler"), new Vector3(4, 1, 0), Quaternion.identity)).GetComponent<Circler>();
+		placed.target = centre.gameObject;
+		placed.preserveLocation = true;
+		Play.Step();
+		Assert.Equal(4, placed.transform.position.x, 0.001);
+		Assert.Equal(1, placed.transform.position.y, 0.001);
 	}
 
 	static void AssertPaused(LevelMaster level) {
