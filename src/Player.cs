@@ -291,15 +291,19 @@ public class Player : MonoBehaviour {
 		transform.Rotate(0, 0,  -rSpeed * Time.deltaTime);
 		
 		
-		// Highest fingerId among touches still down; 0 when there are none.
+		// Highest fingerId among touches still down, and that touch's index for GetTouch; 0 when
+		// there are none.
 		int highestTouchIDTemp = 0;
-		foreach(Touch touch in Input.touches)
+		int highestTouchIndex = 0;
+		for(int i = 0; i < Input.touchCount; i++)
 		{
+			Touch touch = Input.GetTouch(i);
 			if(touch.phase != TouchPhase.Ended && touch.phase != TouchPhase.Canceled)
 			{
 				if(touch.fingerId > highestTouchIDTemp)
 				{
 					highestTouchIDTemp = touch.fingerId;
+					highestTouchIndex = i;
 				}
 			}
 		}
@@ -368,14 +372,14 @@ public class Player : MonoBehaviour {
 					//If there is only one touch AND the player is not current being dragged, set the draggingPosition position.
 					if(Input.touchCount == 1 && !dragAnywhereDragging)
 					{
-						dragAnywherePosition = Camera.main.ScreenToWorldPoint(Input.GetTouch(highestTouchIDTemp).position) - transform.position;
+						dragAnywherePosition = Camera.main.ScreenToWorldPoint(Input.GetTouch(highestTouchIndex).position) - transform.position;
 						dragAnywhereDragging = true;
 					}
 					
 					//If a touch was lifted while dragging, reset the draggingPosition position
 					if(Input.touchCount > 0 && dragAnywhereDragging && Input.touchCount < lastTouchCount)
 					{
-						dragAnywherePosition = Camera.main.ScreenToWorldPoint(Input.GetTouch(highestTouchIDTemp).position) - transform.position;
+						dragAnywherePosition = Camera.main.ScreenToWorldPoint(Input.GetTouch(highestTouchIndex).position) - transform.position;
 						lastTouchCount = Input.touchCount;
 					}
 					

@@ -85,6 +85,15 @@ public class LevelTests : GameTest {
 		Host.touches[0] = TouchAt(new Vector3(12, 22, 0));
 		Play.Step();
 		Assert.Equal(new Vector3(level.screenHalfX, level.screenHalfY, 0), At);
+		// A second finger goes down and the first is lifted: the drag goes on with the second
+		Host.touches.Add(new Touch { fingerId = 1, position = TouchAt(Vector3.zero).position });
+		Play.Step();
+		Host.touches.RemoveAt(0);
+		Play.Step();
+		Host.touches[0] = new Touch { fingerId = 1, position = TouchAt(new Vector3(-2, -2, 0)).position };
+		Play.Step();
+		Assert.Equal(level.screenHalfX - 2, At.x, 0.01);
+		Assert.Equal(level.screenHalfY - 2, At.y, 0.01);
 		Host.touches.Clear();
 		Assert.True(Play.RunUntil(() => Application.loadedLevel == 2, 3));
 		Play.Step();
