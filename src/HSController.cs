@@ -239,12 +239,13 @@ public class HSController : MonoBehaviour {
             if (Time.time > timeOut) {
                 connected = false;
                 print("timed out");
+                RankGrabAttempt.Dispose();
                 break;
             }
         }
 
         rank = 0;
-        if (RankGrabAttempt.error != null || !connected) {
+        if (!connected || RankGrabAttempt.error != null) {
             if (!currentlyDisplaying) {
                 LoadingText.guiText.text = "CAN'T REACH SERVER.\nCHECK YOUR CONNECTION?";
                 cantReachServer = true;
@@ -285,11 +286,12 @@ public class HSController : MonoBehaviour {
             if (Time.time > timeOut) {
                 connected = false;
                 print("timed out");
+                CountRowsAttempt.Dispose();
                 break;
             }
         }
 
-        if (CountRowsAttempt.error != null || !connected) {
+        if (!connected || CountRowsAttempt.error != null) {
             if (!currentlyDisplaying) {
                 LoadingText.guiText.text = "CAN'T REACH SERVER.\nCHECK YOUR CONNECTION?";
                 cantReachServer = true;
@@ -307,8 +309,9 @@ public class HSController : MonoBehaviour {
     }
     
     IEnumerator PostScores(string name, float score, string suite) {
-        string hash = Utility.Md5Sum(name + score + suite + secretKey);
-        string post_url = addScoreURL + "?name=" + WWW.EscapeURL(name) + "&score=" + score + "&suite=" + WWW.EscapeURL(suite) + "&hash=" + hash;
+        string scoreString = score.ToString(System.Globalization.CultureInfo.InvariantCulture);
+        string hash = Utility.Md5Sum(name + scoreString + suite + secretKey);
+        string post_url = addScoreURL + "?name=" + WWW.EscapeURL(name) + "&score=" + scoreString + "&suite=" + WWW.EscapeURL(suite) + "&hash=" + hash;
         WWW hs_post = new WWW(post_url);
         yield return hs_post; // Wait until the download is done
         if (hs_post.error != null) {
@@ -330,11 +333,12 @@ public class HSController : MonoBehaviour {
             if (Time.time > timeOut) {
                 connected = false;
                 print("timed out");
+                GetScoresAttempt.Dispose();
                 break;
             }
         }
 
-        if (GetScoresAttempt.error != null || !connected) {
+        if (!connected || GetScoresAttempt.error != null) {
             print("can't get scores");
             if (!currentlyDisplaying) {
                 LoadingText.guiText.enabled = true;
@@ -361,7 +365,7 @@ public class HSController : MonoBehaviour {
 
                 for (int i = 0; i < SCORE_LINECOUNT; i++) {
                     if (i < Names.Length) {
-                        float timeToConvert = float.Parse(Scores[i]);
+                        float timeToConvert = float.Parse(Scores[i], System.Globalization.CultureInfo.InvariantCulture);
 				        int minutes = Mathf.FloorToInt(timeToConvert / 60F);
 				        float seconds = timeToConvert - minutes * 60;
 

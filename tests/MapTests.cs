@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using ScoreServer;
 using UnityEngine;
@@ -169,6 +170,11 @@ public class MapTests : GameTest {
 
 	[Fact]
 	public void FinishedRunTimeShowsOnItsLeaderboard() {
+		// On a device whose locale writes decimals with a comma; the server writes them with a dot
+		CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+		comma.NumberFormat.NumberDecimalSeparator = ",";
+		comma.NumberFormat.NumberGroupSeparator = ".";
+		CultureInfo.CurrentCulture = comma;
 		PlayerPrefs.SetString("Player Name", "MTPOST");
 		LaunchToMap();
 		RunSuite("SUITE A", 0);

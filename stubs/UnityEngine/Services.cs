@@ -216,5 +216,8 @@ namespace UnityEngine {
 		}
 
 		public static string EscapeURL(string s) { return s == null ? null : WebUtility.UrlEncode(s); }
+
+		/// <summary>The request finished in the constructor, so nothing is left open to release.</summary>
+		public void Dispose() { }
 	}
 }
