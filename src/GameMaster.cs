@@ -416,6 +416,7 @@ public class GameMaster : MonoBehaviour {
 			if (Time.time > timeOut) {
 				connected = false;
 				print ("timed out");
+				www.Dispose();
 				break;
 			}
 		}

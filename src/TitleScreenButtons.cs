@@ -79,6 +79,7 @@ public class TitleScreenButtons : MonoBehaviour {
 			if (Time.time > timeOut) {
 				connected = false;
 				print ("timed out");
+				hs_post.Dispose();
 				break;
 			}
 			
@@ -94,7 +95,7 @@ public class TitleScreenButtons : MonoBehaviour {
 				titleMaster.SetCurrentScreen(6);
 			}
 			else {
-				gameMaster.playerName = titleMaster.nameEntryString;
+				gameMaster.playerName = name;
 				PlayerPrefs.SetString("Player Name" , gameMaster.playerName);
 				titleMaster.SetCurrentScreen(titleMaster.nextScreen);
 				gameMaster.DestroyMessageInstantly();
