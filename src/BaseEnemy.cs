@@ -134,7 +134,7 @@ public class BaseEnemy : MonoBehaviour
 	{
 		if (isMereTarget)
 		{
-			Gizmos.DrawWireCube(myTransform.position, new Vector3(1, 1, 1));
+			Gizmos.DrawWireCube(transform.position, new Vector3(1, 1, 1));
 		}
 		else
 		{
@@ -150,7 +150,7 @@ public class BaseEnemy : MonoBehaviour
 		      Gizmos.color = Color.green;
 			  break;
 		  }
-		  Gizmos.DrawSphere(myTransform.position, myTransform.localScale.x / 2f);
+		  Gizmos.DrawSphere(transform.position, transform.localScale.x / 2f);
 		  
 		}
 	}

@@ -197,7 +197,7 @@ public class LevelMaster : MonoBehaviour {
                 soundSwitch.Play();
             }
         }
-        if (particleCount == 0) {
+        if (particleCount == 0 && !levelEnding) {
             StartCoroutine(CompleteLevel());
         }
     }

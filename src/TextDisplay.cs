@@ -39,14 +39,14 @@ public class TextDisplay : MonoBehaviour {
 		
 		// A 0.1 second margin on each side keeps the text white just as it appears and just before
 		// it goes.
-		if (currentTime - delayTime > .1f && currentTime - delayTime < disappearTime - .1f) {
+		if (currentTime - delayTime > .1f && currentTime < disappearTime - .1f) {
 			textMesh.color = gameMaster.gameColor_Green;
 		}
 		
-		if (disappears && currentTime - delayTime > disappearTime - .1f)
+		if (disappears && currentTime > disappearTime - .1f)
 			textMesh.color = Color.white;
 		
-		if (disappears && currentTime - delayTime > disappearTime)
+		if (disappears && currentTime > disappearTime)
 			Destroy(gameObject);
 		
 		
