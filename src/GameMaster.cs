@@ -317,10 +317,10 @@ public class GameMaster : MonoBehaviour {
 	}
 
 	void LoadMusicClips() {
-		// The soundtrack arrays are sized by the value 12 of this constant. Valid indices are 0 to
-		// 11. CueMusic(currentLevel/5 + 1) stays in range only while currentLevel is at most 54.
-		soundtrackStart = new string[INSTRUCTION_EACH_LEVEL_IS_A_PUZZLE];
-		soundtrackLoop = new string[INSTRUCTION_EACH_LEVEL_IS_A_PUZZLE];
+		// The soundtrack arrays hold 12 tracks, indices 0 to 11. CueMusic(currentLevel/5 + 1) stays
+		// in range only while currentLevel is at most 54.
+		soundtrackStart = new string[12];
+		soundtrackLoop = new string[12];
 
 		//theme 2
 		soundtrackStart[0] = "music/theme2 - start";
@@ -362,9 +362,9 @@ public class GameMaster : MonoBehaviour {
 		soundtrackStart[9] = "music/reprise - start";
 		soundtrackLoop[9] = "music/reprise - loop";
 
-		// This is index 10.
-		soundtrackStart[INSTRUCTION_YOU_ARE_A_SUPER_PLAYER] = "music/cathedralstr - loop";
-		soundtrackLoop[INSTRUCTION_YOU_ARE_A_SUPER_PLAYER] = "music/cathedralstr - loop";
+		//cathedral
+		soundtrackStart[10] = "music/cathedralstr - loop";
+		soundtrackLoop[10] = "music/cathedralstr - loop";
 
 		//pop2
 		soundtrackStart[11] = "music/pop2 - loop";
@@ -479,13 +479,13 @@ public class GameMaster : MonoBehaviour {
 		
 		mapButtonAnimationCount = 0;
 
-		// There are 12 map buttons, indices 0 to 11. Index 10 is the Gran Turismo button, 11 is
-		// the final stage, and 0 to 9 are suites.
-		mapButtonState = new int[INSTRUCTION_EACH_LEVEL_IS_A_PUZZLE];
-		mapButtonNewState = new int[INSTRUCTION_EACH_LEVEL_IS_A_PUZZLE];
-		mapButtonLockCount = new int[INSTRUCTION_EACH_LEVEL_IS_A_PUZZLE];
+		// There are 12 map buttons, indices 0 to 11. Index 10 is Les Batards, 11 is the Gran
+		// Turismo button (the final stage), and 0 to 9 are suites.
+		mapButtonState = new int[12];
+		mapButtonNewState = new int[12];
+		mapButtonLockCount = new int[12];
 		
-		for (int i = 0; i < INSTRUCTION_EACH_LEVEL_IS_A_PUZZLE; i ++) {
+		for (int i = 0; i < 12; i ++) {
 			mapButtonLockCount[i] = 1;
 			mapButtonState[i] = MAP_BUTTON_STATE_INVISIBLE;
 		}
@@ -535,7 +535,7 @@ public class GameMaster : MonoBehaviour {
 		LoadMapButtonStates ();
 		
 		// unlock the heatmap palette if the final stage is already on the map
-		if (mapButtonState[INSTRUCTION_BEAT_LES_BATARDS] != 0 && !paletteUnlocked[2]) {
+		if (mapButtonState[11] != 0 && !paletteUnlocked[2]) {
 			paletteUnlocked[2] = true;
 			PlayerPrefs.SetInt ("Heatmap Palette Unlocked", 1);
 		}
@@ -1160,8 +1160,8 @@ public class GameMaster : MonoBehaviour {
 			
 			// when using fast track
 			if (currentTime > 600 && currentTime < lowTime &&
-			    mapButtonState[INSTRUCTION_YOU_ARE_A_SUPER_PLAYER] == MAP_BUTTON_STATE_INVISIBLE) {
-				mapButtonNewState[INSTRUCTION_YOU_ARE_A_SUPER_PLAYER] = MAP_BUTTON_STATE_VISIBLE_LOCKED;
+			    mapButtonState[10] == MAP_BUTTON_STATE_INVISIBLE) {
+				mapButtonNewState[10] = MAP_BUTTON_STATE_VISIBLE_LOCKED;
 			}
 			
 			// yellow
@@ -1175,8 +1175,8 @@ public class GameMaster : MonoBehaviour {
 			}
 			
 			// show red
-			if (mapButtonState[INSTRUCTION_YOU_ARE_A_SUPER_PLAYER] < MAP_BUTTON_STATE_UNLOCKED_RED && currentTime < 600) {
-				mapButtonNewState[INSTRUCTION_YOU_ARE_A_SUPER_PLAYER] = MAP_BUTTON_STATE_UNLOCKED_RED;
+			if (mapButtonState[10] < MAP_BUTTON_STATE_UNLOCKED_RED && currentTime < 600) {
+				mapButtonNewState[10] = MAP_BUTTON_STATE_UNLOCKED_RED;
 			}
 
 			
@@ -1245,7 +1245,7 @@ public class GameMaster : MonoBehaviour {
 			// unlock the last level and heat map when every level is completed at green
 			if(mapButtonState[11] == MAP_BUTTON_STATE_INVISIBLE) {
 				bool allLevelsComplete = true;
-				for (int i = 0; i < INSTRUCTION_YOU_ARE_A_SUPER_PLAYER; i ++) {
+				for (int i = 0; i < 10; i ++) {
 					// Either the saved state or the state pending from this run counts as green,
 					// so the suite just turned green is included.
 					if (mapButtonState[i] != MAP_BUTTON_STATE_UNLOCKED_GREEN && mapButtonNewState[i] != MAP_BUTTON_STATE_UNLOCKED_GREEN) {
@@ -1286,7 +1286,7 @@ public class GameMaster : MonoBehaviour {
 		
 		
 		// Delete the map states
-		for (int i = 0; i < INSTRUCTION_EACH_LEVEL_IS_A_PUZZLE; i ++) {
+		for (int i = 0; i < 12; i ++) {
 			string keyName = "Button State " + i;
 			PlayerPrefs.DeleteKey (keyName);
 			keyName = "Button Lock Count " + i;
@@ -1321,7 +1321,7 @@ public class GameMaster : MonoBehaviour {
 	void SaveMapButtonStates() {
 
 		// Save the map states
-		for (int i = 0; i < INSTRUCTION_EACH_LEVEL_IS_A_PUZZLE; i ++) {
+		for (int i = 0; i < 12; i ++) {
 			string keyName = "Button State " + i;
 			PlayerPrefs.SetInt (keyName, mapButtonNewState[i]);
 			keyName = "Button Lock Count " + i;
@@ -1348,7 +1348,7 @@ public class GameMaster : MonoBehaviour {
 	}
 
 	void LoadMapButtonStates() {
-		for (int i = 0; i < INSTRUCTION_EACH_LEVEL_IS_A_PUZZLE; i ++) {
+		for (int i = 0; i < 12; i ++) {
 			string keyName = "Button State " + i;
 			if (PlayerPrefs.HasKey(keyName)) {
 				mapButtonState[i] = PlayerPrefs.GetInt(keyName);
