@@ -460,10 +460,10 @@ public class GameMaster : MonoBehaviour {
 		recordsSaved = new float[2,55];// Saved copies of these
 		                             
 		currentPalette = PALETTE_TRAFFIC;
-		paletteUnlocked[0] = true;
-		paletteUnlocked[1] = true;
-		paletteUnlocked[2] = false;
-		paletteUnlocked[3] = false;
+		paletteUnlocked[PALETTE_TRAFFIC] = true;
+		paletteUnlocked[PALETTE_MIAMI_VICE] = true;
+		paletteUnlocked[PALETTE_HEATMAP] = false;
+		paletteUnlocked[PALETTE_RED_ALERT] = false;
 
 		playMusic = true;
 		playSounds = true;
@@ -535,15 +535,15 @@ public class GameMaster : MonoBehaviour {
 		LoadMapButtonStates ();
 		
 		// unlock the heatmap palette if the final stage is already on the map
-		if (mapButtonState[11] != 0 && !paletteUnlocked[2]) {
-			paletteUnlocked[2] = true;
+		if (mapButtonState[11] != MAP_BUTTON_STATE_INVISIBLE && !paletteUnlocked[PALETTE_HEATMAP]) {
+			paletteUnlocked[PALETTE_HEATMAP] = true;
 			PlayerPrefs.SetInt ("Heatmap Palette Unlocked", 1);
 		}
 
 		// Slot 49 is level 50, the last Gran Turismo level. Its saved time is the finishing run
 		// time, so a finished run under 600 s unlocks Red Alert.
-		if (recordsSaved[0,49] < 600 && recordsSaved[0,49] > 0 && !paletteUnlocked[3]) {
-			paletteUnlocked[3]= true;
+		if (recordsSaved[0,49] < 600 && recordsSaved[0,49] > 0 && !paletteUnlocked[PALETTE_RED_ALERT]) {
+			paletteUnlocked[PALETTE_RED_ALERT]= true;
 			PlayerPrefs.SetInt ("Red Alert Palette Unlocked", 1);
 		}
 		

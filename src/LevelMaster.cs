@@ -73,7 +73,7 @@ public class LevelMaster : MonoBehaviour {
         }
 
         if (Application.loadedLevelName == "076-tutorial-3") {
-            if (gameMaster.currentPalette == 0)
+            if (gameMaster.currentPalette == GameMaster.PALETTE_TRAFFIC)
                 gameMaster.DisplayMessage("COLLECT GREEN PARTICLES\nTO ADVANCE.", 0, 0);
             else 
                 gameMaster.DisplayMessage("COLLECT BLUE PARTICLES\nTO ADVANCE.", 0, 0);
@@ -81,7 +81,7 @@ public class LevelMaster : MonoBehaviour {
         }
 
         if (Application.loadedLevelName == "077-tutorial-4") {
-            if (gameMaster.currentPalette == 0)
+            if (gameMaster.currentPalette == GameMaster.PALETTE_TRAFFIC)
                 gameMaster.DisplayMessage("IF IT’S NOT GREEN,\nDON’T TOUCH IT.", 0, 0);
             else
                 gameMaster.DisplayMessage("IF IT’S NOT BLUE,\nDON’T TOUCH IT.", 0, 0);
@@ -96,24 +96,24 @@ public class LevelMaster : MonoBehaviour {
             gameMaster.timeText.guiText.enabled = true;
         }
 
-        if (gameMaster.currentLevel == 1 && !gameMaster.instructionDisplayed[9]) {
+        if (gameMaster.currentLevel == 1 && !gameMaster.instructionDisplayed[GameMaster.INSTRUCTION_INGAME_FINISH_UNDER_TWO_THIRTY]) {
             gameMaster.DisplayMessage("FINISH 5 LEVELS IN\n2:30 OR LESS TO\nUNLOCK NEW PATHS", 8f, 0);
-            gameMaster.instructionDisplayed[9] = true;
+            gameMaster.instructionDisplayed[GameMaster.INSTRUCTION_INGAME_FINISH_UNDER_TWO_THIRTY] = true;
         }
 
-        if (gameMaster.currentLevel == 6 && !gameMaster.instructionDisplayed[12]) {
+        if (gameMaster.currentLevel == 6 && !gameMaster.instructionDisplayed[GameMaster.INSTRUCTION_EACH_LEVEL_IS_A_PUZZLE]) {
             gameMaster.DisplayMessage("EACH LEVEL IS A PUZZLE.\nHAVE YOU FOUND THE\nBEST WAY?", 5f, 0);
-            gameMaster.instructionDisplayed[12] = true;
+            gameMaster.instructionDisplayed[GameMaster.INSTRUCTION_EACH_LEVEL_IS_A_PUZZLE] = true;
         }
 
-        if (gameMaster.currentLevel == 9 && !gameMaster.instructionDisplayed[6]) {
+        if (gameMaster.currentLevel == 9 && !gameMaster.instructionDisplayed[GameMaster.INSTRUCTION_DONT_TOUCH_REMINDER]) {
             gameMaster.DisplayMessage("FINGERS IN THE WAY?\nTRY TO MOVE WITHOUT\nTOUCHING THE ~", 5f, 0);
-            gameMaster.instructionDisplayed[6] = true;
+            gameMaster.instructionDisplayed[GameMaster.INSTRUCTION_DONT_TOUCH_REMINDER] = true;
         }
 
-        if (gameMaster.currentLevel == 11 && !gameMaster.instructionDisplayed[2]) {
+        if (gameMaster.currentLevel == 11 && !gameMaster.instructionDisplayed[GameMaster.INSTRUCTION_MORE_DANGEROUS]) {
             gameMaster.DisplayMessage("THIS PATH IS MORE\nDANGEROUS", 5f, 0);
-            gameMaster.instructionDisplayed[2] = true;
+            gameMaster.instructionDisplayed[GameMaster.INSTRUCTION_MORE_DANGEROUS] = true;
         }
         UnpauseGame();
     }
@@ -207,9 +207,9 @@ public class LevelMaster : MonoBehaviour {
             if (!gameMaster.tutorialMode) {
                 if (currentTime <= gameMaster.lowTime && currentTime + Time.deltaTime > gameMaster.lowTime) {
                     gameMaster.FlashTimeText(gameMaster.gameColor_Yellow);
-                    if (!gameMaster.instructionDisplayed[8] && gameMaster.currentLevel < 31 && gameMaster.gameMode == 1) {
+                    if (!gameMaster.instructionDisplayed[GameMaster.INSTRUCTION_INGAME_FINISH_UNDER_FIVE] && gameMaster.currentLevel < 31 && gameMaster.gameMode == 1) {
                         gameMaster.DisplayMessage("YOU CAN STILL OPEN\nA NEW PATH - FINISH\nIN 5:00 OR LESS", 8f, 0);
-                        gameMaster.instructionDisplayed[8] = true;
+                        gameMaster.instructionDisplayed[GameMaster.INSTRUCTION_INGAME_FINISH_UNDER_FIVE] = true;
                     }
                 }
                 if (currentTime <= gameMaster.lowTime + 1.5f && currentTime + Time.deltaTime > gameMaster.lowTime + 1.5f) {

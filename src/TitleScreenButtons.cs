@@ -333,29 +333,29 @@ public class TitleScreenButtons : MonoBehaviour {
 		
 		if (identity < gameMaster.mapButtonState.Length) {
 			switch (gameMaster.mapButtonState[identity]) {
-				case 0:
+				case GameMaster.MAP_BUTTON_STATE_INVISIBLE:
 					glyphRenderer.enabled = false;
 					buttonRing.renderer.enabled = false;
 					break;
-				case 1:
+				case GameMaster.MAP_BUTTON_STATE_VISIBLE_LOCKED:
 					spriteRenderer.color = gameMaster.gameColor_Red;
 					buttonRingState = 0;
 					glyphRenderer.enabled = false;
 					buttonRing.renderer.enabled = true;
 					break;
-				case 2:
+				case GameMaster.MAP_BUTTON_STATE_UNLOCKED_RED:
 					spriteRenderer.color = gameMaster.gameColor_Red;
 					buttonRingState = 0;
 					glyphRenderer.enabled = true;
 					buttonRing.renderer.enabled = true;
 					break;
-				case 3:
+				case GameMaster.MAP_BUTTON_STATE_UNLOCKED_YELLOW:
 					spriteRenderer.color = gameMaster.gameColor_Yellow;
 					buttonRingState = 1;
 					glyphRenderer.enabled = true;
 					buttonRing.renderer.enabled = true;				
 					break;
-				case 4:
+				case GameMaster.MAP_BUTTON_STATE_UNLOCKED_GREEN:
 					spriteRenderer.color = gameMaster.gameColor_Green;
 					buttonRingState = 2;
 					glyphRenderer.enabled = true;
@@ -464,10 +464,10 @@ public class TitleScreenButtons : MonoBehaviour {
 				}
 				
 				if (identity < gameMaster.mapButtonState.Length) {
-					if (gameMaster.mapButtonState[identity] >= 2) {
+					if (gameMaster.mapButtonState[identity] >= GameMaster.MAP_BUTTON_STATE_UNLOCKED_RED) {
 						titleMaster.OnButtonClicked(name);
 					}
-					if (gameMaster.mapButtonState[identity] == 1) {
+					if (gameMaster.mapButtonState[identity] == GameMaster.MAP_BUTTON_STATE_VISIBLE_LOCKED) {
 						if (gameMaster.playSounds) {
 							audio.Play();
 						}
@@ -493,13 +493,13 @@ public class TitleScreenButtons : MonoBehaviour {
 			timeText.fontSize = 65;
 		}
 		
-		if (gameMaster.mapButtonNewState[identity] == 2) {
+		if (gameMaster.mapButtonNewState[identity] == GameMaster.MAP_BUTTON_STATE_UNLOCKED_RED) {
 			timeText.color = gameMaster.gameColor_Red;
 		}
-		if (gameMaster.mapButtonNewState[identity] == 3) {
+		if (gameMaster.mapButtonNewState[identity] == GameMaster.MAP_BUTTON_STATE_UNLOCKED_YELLOW) {
 			timeText.color = gameMaster.gameColor_Yellow;
 		}
-		if (gameMaster.mapButtonNewState[identity] == 4) {
+		if (gameMaster.mapButtonNewState[identity] == GameMaster.MAP_BUTTON_STATE_UNLOCKED_GREEN) {
 			timeText.color = gameMaster.gameColor_Green;
 		}
 	}
@@ -670,37 +670,37 @@ public class TitleScreenButtons : MonoBehaviour {
 				if (textFlashTimer > 0) {
 					timeText.renderer.enabled = false;
 					
-					if ((gameMaster.mapButtonNewState[identity] == 4) && (identity == 0) && (!gameMaster.instructionDisplayed[7])) {
+					if ((gameMaster.mapButtonNewState[identity] == GameMaster.MAP_BUTTON_STATE_UNLOCKED_GREEN) && (identity == 0) && (!gameMaster.instructionDisplayed[GameMaster.INSTRUCTION_MORE_DANGEROUS_PATH])) {
 						gameMaster.DisplayMessage("LEFTWARD IS EASIER\nRIGHTWARD IS HARDER",5,1);
-						gameMaster.instructionDisplayed[7] = true;
+						gameMaster.instructionDisplayed[GameMaster.INSTRUCTION_MORE_DANGEROUS_PATH] = true;
 					}
 					
-					if ((gameMaster.mapButtonNewState[identity] == 4) && (identity == 10) && (!gameMaster.instructionDisplayed[11])) {
+					if ((gameMaster.mapButtonNewState[identity] == GameMaster.MAP_BUTTON_STATE_UNLOCKED_GREEN) && (identity == 10) && (!gameMaster.instructionDisplayed[GameMaster.INSTRUCTION_BEAT_LES_BATARDS])) {
 						gameMaster.DisplayMessage("THAT WAS AMAZING",5,1);
-						gameMaster.instructionDisplayed[11] = true;
+						gameMaster.instructionDisplayed[GameMaster.INSTRUCTION_BEAT_LES_BATARDS] = true;
 					}
 					
-					if ((identity == 11) && (gameMaster.recordsSaved[0,49] < 600f) && (!gameMaster.instructionDisplayed[10])) {
-						gameMaster.instructionDisplayed[10] = true;
+					if ((identity == 11) && (gameMaster.recordsSaved[0,49] < 600f) && (!gameMaster.instructionDisplayed[GameMaster.INSTRUCTION_YOU_ARE_A_SUPER_PLAYER])) {
+						gameMaster.instructionDisplayed[GameMaster.INSTRUCTION_YOU_ARE_A_SUPER_PLAYER] = true;
 						gameMaster.DisplayMessage("YOU ARE A SUPER PLAYER!",5,0);
 					}
 					
-					if ((gameMaster.mapButtonNewState[identity] == 3) && (!gameMaster.instructionDisplayed[1]) && (identity < 6)) {
+					if ((gameMaster.mapButtonNewState[identity] == GameMaster.MAP_BUTTON_STATE_UNLOCKED_YELLOW) && (!gameMaster.instructionDisplayed[GameMaster.INSTRUCTION_FINISH_UNDER_TWO_THIRTY]) && (identity < 6)) {
 						gameMaster.DisplayMessage("FINISH IN UNDER 2:30\nTO UNLOCK ANOTHER PATH",5,1);
-						gameMaster.instructionDisplayed[1] = true;
+						gameMaster.instructionDisplayed[GameMaster.INSTRUCTION_FINISH_UNDER_TWO_THIRTY] = true;
 					}
 					
-					if (gameMaster.mapButtonNewState[identity] == 2) {
-						if ((!gameMaster.instructionDisplayed[0]) && (identity < 6)) {
+					if (gameMaster.mapButtonNewState[identity] == GameMaster.MAP_BUTTON_STATE_UNLOCKED_RED) {
+						if ((!gameMaster.instructionDisplayed[GameMaster.INSTRUCTION_FINISH_UNDER_FIVE]) && (identity < 6)) {
 							gameMaster.DisplayMessage("FINISH IN UNDER 5:00\nTO UNLOCK MORE SUITES",5,1);
-							gameMaster.instructionDisplayed[0] = true;
+							gameMaster.instructionDisplayed[GameMaster.INSTRUCTION_FINISH_UNDER_FIVE] = true;
 						}
 					}
 					else {
 						if (gameMaster.playSounds) {
 							titleMaster.soundSwitch.Play();
 						}
-						if ((gameMaster.mapButtonState[identity] == 4) && (gameMaster.newRecord)) {
+						if ((gameMaster.mapButtonState[identity] == GameMaster.MAP_BUTTON_STATE_UNLOCKED_GREEN) && (gameMaster.newRecord)) {
 							if (gameMaster.playSounds) {
 								titleMaster.soundChime.Play();
 							}
@@ -742,9 +742,9 @@ public class TitleScreenButtons : MonoBehaviour {
 						}
 						else {
 							if (gameMaster.messageTextTimer <= 0) {
-								if ((gameMaster.attemptsCount > 3) && (!gameMaster.instructionDisplayed[3])) {
+								if ((gameMaster.attemptsCount > 3) && (!gameMaster.instructionDisplayed[GameMaster.INSTRUCTION_CHECK_RECORDS])) {
 									gameMaster.DisplayMessage("HAVE YOU CHECKED\nYOUR RECORDS?",5,1);
-									gameMaster.instructionDisplayed[3] = true;
+									gameMaster.instructionDisplayed[GameMaster.INSTRUCTION_CHECK_RECORDS] = true;
 								}
 								else if ((gameMaster.attemptsCount > 7) && (!gameMaster.displayedReviewLink)) {
 									gameMaster.lockButtons = true;
