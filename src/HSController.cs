@@ -21,21 +21,12 @@ public class HSController : MonoBehaviour {
     public bool windowOpen;
     public bool cantReachServer;
 
-    private string secretKey;
-    private string addScoreURL;
-    private string highscoreURL;
-    private string rankURL;
-    private string countURL;
-    private string addLevelAnalyticsURL;
-
-    public HSController() {
-        secretKey = "YOUR_SECRET_KEY"; // Edit this value and make sure it's the same as the one stored on the server
-        addScoreURL = "http://scores.example/addscore.php";
-        highscoreURL = "http://scores.example/display.php";
-        rankURL = "http://scores.example/grabrank.php";
-        countURL = "http://scores.example/countrows.php";
-        addLevelAnalyticsURL = "http://scores.example/addlevelanalytics.php";
-    }
+    private string secretKey = "YOUR_SECRET_KEY"; // Edit this value and make sure it's the same as the one stored on the server
+    private string addScoreURL = "http://scores.example/addscore.php";
+    private string highscoreURL = "http://scores.example/display.php";
+    private string rankURL = "http://scores.example/grabrank.php";
+    private string countURL = "http://scores.example/countrows.php";
+    private string addLevelAnalyticsURL = "http://scores.example/addlevelanalytics.php";
 
     void Start() {
         gameMaster = GameObject.Find("GameMaster").GetComponent<GameMaster>();
