@@ -13,7 +13,7 @@ public class CreateTitleScreenStars : MonoBehaviour
 		// spreads stars across x = ±6.25.
 		screenHalfX = screenHalfY / 1.6f;
 		GameObject newStar;
-		TitleScreenStar dScript;
+		TitleScreenStar starScript;
 		GameObject instance = new GameObject();
 		instance.name = "Stars";
 		
@@ -27,22 +27,22 @@ public class CreateTitleScreenStars : MonoBehaviour
 			randomY = Random.Range(-screenHalfY - 5, screenHalfY);
 			randomPosition = new Vector3(randomX, randomY, 0);
 			newStar = (GameObject) Instantiate(star, randomPosition, star.transform.rotation);
-			dScript = newStar.GetComponent<TitleScreenStar>();
+			starScript = newStar.GetComponent<TitleScreenStar>();
 			// The integer overload gives a scale factor from 1 to 9.
-			dScript.transform.localScale *= Random.Range(1, 10);
+			starScript.transform.localScale *= Random.Range(1, 10);
 			if (i < 10)
 			{
-				dScript.transform.localScale *= 3f;
+				starScript.transform.localScale *= 3f;
 			}
 			// Bigger stars fall faster. The first ten stars are also larger and drift sideways
 			// faster.
-			dScript.ySpeed = -dScript.transform.localScale.x * 20;
-			dScript.xSpeed = Random.Range(-1f, 1f);
+			starScript.ySpeed = -starScript.transform.localScale.x * 20;
+			starScript.xSpeed = Random.Range(-1f, 1f);
 			if (i < 10)
 			{
-				dScript.xSpeed *= 5;
+				starScript.xSpeed *= 5;
 			}
-			dScript.transform.parent = instance.transform;
+			starScript.transform.parent = instance.transform;
 		}
 	}
 }

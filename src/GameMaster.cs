@@ -1708,9 +1708,9 @@ public class GameMaster : MonoBehaviour {
 		// Detect new Level Master upon loading new level
 		if (!onTitleScreen) {
 			if(levelMaster == null) {
-				GameObject looper = GameObject.Find("LevelMaster");
-				if( looper ) {
-					levelMaster = looper.GetComponent<LevelMaster>();
+				GameObject levelMasterObject = GameObject.Find("LevelMaster");
+				if( levelMasterObject ) {
+					levelMaster = levelMasterObject.GetComponent<LevelMaster>();
 				}
 			}
 			

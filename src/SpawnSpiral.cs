@@ -43,9 +43,9 @@ public class SpawnSpiral : MonoBehaviour {
 			circler.absolutePositionX = this.transform.position.x;
 			circler.absolutePositionY = this.transform.position.y;
 			float iAsFloat = i;
-			float numOfLightAsFloat = numOfUnits;
+			float numOfUnitsAsFloat = numOfUnits;
 			// Fraction of a full turn, e.g. unit 15 of 60 gives 0.25, a quarter turn.
-			float normalizedAngle = iAsFloat / numOfLightAsFloat;
+			float normalizedAngle = iAsFloat / numOfUnitsAsFloat;
 			circler.currentAngle = normalizedAngle * 2 * Mathf.PI;
 			if (flip)
 				circler.currentAngle = -circler.currentAngle;

@@ -52,11 +52,11 @@ public class SpawnTriangle : MonoBehaviour {
 				// is zero.
 				circler.radiusSmall = circler.radius;
 				circler.radiusLarge = circler.radius;
-				float tempdbgx = transform.position.x - circler.transform.position.x;
-				float tempdbgy = transform.position.y - circler.transform.position.y;
+				float xDiff = transform.position.x - circler.transform.position.x;
+				float yDiff = transform.position.y - circler.transform.position.y;
 				// Turns the direction to the center into the unit's bearing, the angle measure
 				// Circler uses, so the unit starts where it was placed.
-				circler.currentAngle =Mathf.Atan2(-tempdbgy,-tempdbgx);
+				circler.currentAngle =Mathf.Atan2(-yDiff,-xDiff);
 				circler.currentAngle += angleOffset;
 				circler.absolutePositionX = this.transform.position.x;
 				circler.absolutePositionY = this.transform.position.y;

@@ -514,16 +514,16 @@ public class TitleScreenButtons : MonoBehaviour {
 			if (titleMaster.nameEntryString != null) {
 				nameLength = titleMaster.nameEntryString.Length;
 			}
-			int checker = 0;
+			int minimumLength = 0;
 			
 			if (name == "NameEraseButton") {
-				checker = 1;
+				minimumLength = 1;
 			}
 			if (name == "NameOKButton") {
-				checker = 3;
+				minimumLength = 3;
 			}
 			
-			if (nameLength < checker) {
+			if (nameLength < minimumLength) {
 				spriteRenderer.color = gameMaster.gameColor_Red;
 			}
 			else {
