@@ -114,7 +114,7 @@ public class BaseEnemy : MonoBehaviour
 		}
 		//  Yay audio
 		audio.clip = (AudioClip) Resources.Load("collect");
-		soundCollect.pitch = levelMaster.particleAudioPitch;;
+		soundCollect.pitch = levelMaster.particleAudioPitch;
 		//  Keep track of this particle for level statistics
 		if (!isMereTarget)
 		{

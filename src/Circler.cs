@@ -85,10 +85,8 @@ public class Circler : BaseEnemy
 
 	public override void Move()
 	{
-		float newX = 0f;
-		float newY = 0f;
-		newX = absolutePositionX + xOffset;
-		newY = absolutePositionY + yOffset;
+		float newX = absolutePositionX + xOffset;
+		float newY = absolutePositionY + yOffset;
 		transform.position = new Vector3(newX, newY, zPos);
 	}
 	

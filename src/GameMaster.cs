@@ -558,7 +558,7 @@ public class GameMaster : MonoBehaviour {
 					snowflakeMode=false;
 				}
 			} else {
-				snowflakeMode = false;;
+				snowflakeMode = false;
 			}
 		}
 

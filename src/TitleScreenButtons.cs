@@ -170,7 +170,7 @@ public class TitleScreenButtons : MonoBehaviour {
 			
 			if (gameMaster.adjustForSmallScreen) {
 				if ((name != "LetterButton") && (name != "NameEraseButton") && (name != "NameOKButton")) {
-					buttonText.fontSize += (int)(buttonText.fontSize/5);
+					buttonText.fontSize += buttonText.fontSize/5;
 				}
 			}
 
