@@ -232,7 +232,7 @@ public class MapTests : GameTest {
 		RunSuite("SUITE A", 0);
 		Assert.Equal(new[] { 4, 2, 2, 0 }, Map(4));
 		Assert.Contains("LEFTWARD IS EASIER\nRIGHTWARD IS HARDER", seen);
-		// The mend of issue 6: two fast finishes of suite B take one lock off button 4, not both
+		// Two fast finishes of suite B take one lock off button 4, not both
 		RunSuite("SUITE B", 0);
 		RunSuite("SUITE B", 0);
 		Assert.Equal(new[] { 4, 4, 2, 2, 1 }, Map(5));
